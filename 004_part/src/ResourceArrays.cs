@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using System.Reflection;
 
-internal class ResourceArrays
+internal class ResourceLoader
 {
   private const int NameMask = 115;
 
@@ -29,7 +29,7 @@ internal class ResourceArrays
 
   public static Array DeserializeArray(byte[] data)
   {
-    using (Stream stream = x.fa(new MemoryStream(data)))
+    using (Stream stream = ResourceStreams.ep(new MemoryStream(data)))
     {
       return ArrayTable.ReadArray(stream);
     }
@@ -82,14 +82,14 @@ internal class ResourceArrays
 
     static ArrayTable()
     {
-      nameProvider = new NameProvider(ResourceArrays.GetResourceName);
+      nameProvider = new NameProvider(ResourceLoader.GetResourceName);
       // Same ordering rule: nameProvider must be assigned before the constructor runs.
       Instance = new ArrayTable();
     }
 
     private ArrayTable()
     {
-      Stream stream = x.fa(Assembly.GetExecutingAssembly().GetManifestResourceStream(nameProvider.Invoke()));
+      Stream stream = ResourceStreams.ep(Assembly.GetExecutingAssembly().GetManifestResourceStream(nameProvider.Invoke()));
       this.Load(stream);
     }
 

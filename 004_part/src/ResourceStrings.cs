@@ -7,7 +7,7 @@ internal sealed class ResourceStrings
 {
   private const int CharMask = 100;
 
-  public static string GetString(int index)
+  public static string GetResourceString(int index)
   {
     return StringTable.Instance.Lookup(index);
   }
@@ -42,7 +42,7 @@ internal sealed class ResourceStrings
 
     private StringTable()
     {
-      Stream stream = x.fa(Assembly.GetExecutingAssembly().GetManifestResourceStream(decoder.Invoke(ResourceKey)));
+      Stream stream = ResourceStreams.ep(Assembly.GetExecutingAssembly().GetManifestResourceStream(decoder.Invoke(ResourceKey)));
       BinaryReader reader = new BinaryReader(stream);
       strings = new Dictionary<int, string>();
       long length = stream.Length;

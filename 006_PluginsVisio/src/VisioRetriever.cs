@@ -2,7 +2,7 @@ using ManicTime.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using ManicTime.Client.Tracker.Win.EventTracking.Publishers.ApplicationTracking.Handlers.DocumentTracking;
 using System.Collections.Generic;
 using System.IO;
-using Oblatix.ManicTime.Common.Win32.COM;
+using Finkit.ManicTime.Common.Win32.COM;
 using System;
 using System.Runtime.InteropServices;
 
@@ -23,7 +23,7 @@ namespace Plugins.Visio
     /// Any failure, including the listed ArgumentException HRESULT, yields null so the tracker
     /// records no document; other ArgumentExceptions are rethrown.
     /// </summary>
-    protected override DocumentInfo GetDocumentInfo()
+    protected override DocumentInfo GetDocumentInfo(ApplicationInfo application)
     {
       try
       {

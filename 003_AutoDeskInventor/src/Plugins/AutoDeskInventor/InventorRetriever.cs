@@ -25,7 +25,7 @@ namespace Plugins.AutoDeskInventor
             return application.ProcessName.Equals("Inventor", StringComparison.OrdinalIgnoreCase);
         }
 
-        DocumentInfo GetDocument()
+        protected override DocumentInfo GetDocumentInfo(ApplicationInfo application)
         {
             dynamic invAppObj = null;
             try

@@ -41,10 +41,10 @@ namespace Plugins.AutoDeskInventor
                 if (string.IsNullOrEmpty(path)) return null;
 
                 var document = new DocumentInfo();
-                // The file name without extension is both id and title, so two documents with the
-                // same name in different folders are reported as one.
-                document.Id = Path.GetFileNameWithoutExtension(path);
-                document.Title = document.Id;
+                // The full path is the id, so documents with the same name in different folders
+                // stay apart; the file name without extension is the title.
+                document.Id = path;
+                document.Title = Path.GetFileNameWithoutExtension(path);
 
                 document.SetDocumentResource(path);
 

@@ -77,8 +77,6 @@ namespace Plugins.Socket
             int? maxCachedSessions = null;
             TimeSpan? cacheLifespan = TimeSpan.FromMinutes(ResourceLoader.GetDouble(0));
 
-            RestartSocketServer();
-
             DocumentCacheByProcessName = new LruCache<string, BrowserMessage>(maxCachedSessions, cacheLifespan);
 
             var restartTimer = new System.Timers.Timer();
@@ -88,6 +86,8 @@ namespace Plugins.Socket
             restartTimer.Start();
 
             DocumentCacheById = new LruCache<int?, BrowserMessage>(maxCachedSessions, cacheLifespan);
+
+            RestartSocketServer();
         }
         //get the document from the DocumentCache
         public static DocumentInfo GetDocument(string processName, int? processId)

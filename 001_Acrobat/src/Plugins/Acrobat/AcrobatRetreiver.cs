@@ -20,7 +20,7 @@ public class AcrobatRetreiver : DocumentRetreiverBase
 
     protected override DocumentInfo GetDocumentInfo(ApplicationInfo application)
     {
-        // Disabled after an error
+        // Disabled once Acrobat's automation class is found missing
         if (isDisabled)
             return null;
         
@@ -80,9 +80,10 @@ public class AcrobatRetreiver : DocumentRetreiverBase
                 return result;
             }
         }
-        catch (Exception)
+        catch (Exception e)
         {
-            isDisabled = ResourceLookup.GetInt32(3) != 0;
+            // Only a missing automation class disables the retriever; a busy Acrobat or one with no open document is asked again
+            isDisabled = e is ArgumentNullException && ResourceLookup.GetInt32(3) != 0;
         }
         finally
         {

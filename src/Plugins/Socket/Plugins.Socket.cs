@@ -1,5 +1,6 @@
 using ManicTime.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using Finkit.ManicTime.Shared;
+using Finkit.ManicTime.Shared.Plugins;
 using WebSocketSharp.Server;
 using WebSocketSharp;
 using System;
@@ -10,11 +11,11 @@ using Newtonsoft.Json;
 
 namespace Plugins.Socket
 {
-    [Finkit.ManicTime.Shared.Plugins.Plugin]
+    [Plugin]
     public class PluginRegistrator
     {
         //Creating of PluginRegistrator class.
-        public PluginRegistrator(Finkit.ManicTime.Shared.Plugins.IServiceRegistry serviceRegistry)
+        public PluginRegistrator(IServiceRegistry serviceRegistry)
         {
             //Register the socket-based Document retriever and Application status provider
             serviceRegistry.RegisterInstance<IDocumentRetreiver>(new SocketDocumentRetreiver());
@@ -22,7 +23,7 @@ namespace Plugins.Socket
         }
     }
 
-    public class SocketDocumentRetreiver : ManicTime.Client.Tracker.EventTracking.Publishers.ApplicationTracking.IDocumentRetreiver
+    public class SocketDocumentRetreiver : IDocumentRetreiver
     {
         private DocumentSocketServer server;
         public SocketDocumentRetreiver()
@@ -36,7 +37,7 @@ namespace Plugins.Socket
         }
     }
 
-    public class SocketStatusProvider : ManicTime.Client.Tracker.EventTracking.Publishers.ApplicationTracking.IApplicationStatusProvider
+    public class SocketStatusProvider : IApplicationStatusProvider
     {
         public ApplicationStatus? GetApplicationStatus(ActiveProcess process, IntPtr windowHandle)
         {
@@ -82,7 +83,7 @@ namespace Plugins.Socket
             var restartTimer = new System.Timers.Timer();
             restartTimer.AutoReset = true;
             restartTimer.Interval = ResourceLoader.GetDouble(1);
-            restartTimer.Elapsed += ProcessSocketMessage;
+            restartTimer.Elapsed += OnRestartTimerElapsed;
             restartTimer.Start();
 
             DocumentCacheById = new LruCache<int?, BrowserMessage>(maxCachedSessions, cacheLifespan);
@@ -92,7 +93,7 @@ namespace Plugins.Socket
         //get the document from the DocumentCache
         public static DocumentInfo GetDocument(string processName, int? processId)
         {
-            var doc = chandleProcess(processName, processId);
+            var doc = GetCachedMessage(processName, processId);
             if (doc is not null)
             {
                 return HandleBrowserMessage(doc);
@@ -108,18 +109,18 @@ namespace Plugins.Socket
             }
 
             var type = doc.DocumentType;
-            var result = doc.DocumentName ?? GetDocumentName(doc.Url, type);
-            if (result == null)
+            var name = doc.DocumentName ?? GetDocumentName(doc.Url, type);
+            if (name == null)
             {
                 return null;
             }
 
-            var group = doc.DocumentGroup ?? GetDocumentGroup(result, type);
+            var group = doc.DocumentGroup ?? GetDocumentGroup(name, type);
 
             return new DocumentInfo()
             {
                 Group = group,
-                Name = result,
+                Name = name,
                 DocumentType = type,
                 Uri = doc.Document
             };
@@ -168,7 +169,7 @@ namespace Plugins.Socket
         //Checks if the website is private or not
         public static bool IsPrivate(string processName, int? processId)
         {
-            var doc = chandleProcess(processName, processId);
+            var doc = GetCachedMessage(processName, processId);
             if (doc is not null)
             {
                 return doc.IsPrivate ?? false;
@@ -179,20 +180,20 @@ namespace Plugins.Socket
             }
         }
         // Fetch the message from the cache by process id, or else by process name
-        private static BrowserMessage? chandleProcess(string processName, int? processId)
+        private static BrowserMessage? GetCachedMessage(string processName, int? processId)
         {
             var doc = DocumentCacheById.GetValueOrDefault(processId);
             if (doc is null)
             {
-                string? processcName = _mapProcessNames.GetValueOrDefault(processName.ToLower())?.ToLowerInvariant();
-                if (processcName is null) { processcName = processName.ToLower(); }
-                doc = DocumentCacheByProcessName[processcName];
+                string? cacheKey = _mapProcessNames.GetValueOrDefault(processName.ToLower())?.ToLowerInvariant();
+                if (cacheKey is null) { cacheKey = processName.ToLower(); }
+                doc = DocumentCacheByProcessName[cacheKey];
             }
             return doc;
         }
 
         // Fires when the restart timer elapses.
-        private void ProcessSocketMessage(object sender, ElapsedEventArgs e)
+        private void OnRestartTimerElapsed(object sender, ElapsedEventArgs e)
         {
             RestartSocketServer();
 
@@ -200,8 +201,7 @@ namespace Plugins.Socket
         // Starts the server when it is not running, trying the following ports on failure.
         private void RestartSocketServer()
         {
-            var server = wssv;
-            if (server != null)
+            if (wssv != null)
             {
                 return;
             }

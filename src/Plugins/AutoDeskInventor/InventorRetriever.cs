@@ -18,7 +18,7 @@ namespace Plugins.AutoDeskInventor
     [DocumentRetreiver(DocumentCacheOption = DocumentCacheOption.EveryDocument)]
     public class InventorRetriever : DocumentRetreiverBase
     {
-        private const uint ComErrorCode = 2147549450u;
+        private const uint RpcServerCallRetryLater = 2147549450u;
 
         protected override bool CheckForProcess(ApplicationInfo application)
         {

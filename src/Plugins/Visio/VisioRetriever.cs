@@ -12,7 +12,7 @@ namespace Plugins.Visio
   public class VisioRetriever : DocumentRetreiverBase
   {
     private readonly Dictionary<string, DocumentInfo> _cache = new Dictionary<string, DocumentInfo>();
-    private const uint RPC_E_DISCONNECTED = 0x8001010A;
+    private const uint RpcServerCallRetryLater = 0x8001010A;
 
     protected override bool CheckForProcess(ApplicationInfo application)
     {
@@ -31,9 +31,7 @@ namespace Plugins.Visio
       }
       catch (ArgumentException ex)
       {
-        string hRes = ex.HResult.ToString();
-
-        if (hRes.Equals("-2147220991"))
+        if (ex.HResult == -2147220991)
         {
           return null;
         }

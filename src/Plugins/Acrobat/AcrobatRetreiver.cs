@@ -45,7 +45,6 @@ public class AcrobatRetreiver : DocumentRetreiverBase
         object PDDocObj = null;
         object JSObj = null;
         object pathObj = null;
-        DocumentInfo result = null;
 
         try
         {
@@ -71,13 +70,12 @@ public class AcrobatRetreiver : DocumentRetreiverBase
                 URL = string.Concat(URL.Substring(ResourceLookup.GetInt32(3), ResourceLookup.GetInt32(3)), StringLookup.GetString(18253), URL.Substring(ResourceLookup.GetInt32(4)));
                 URL = URL.Replace((char)ResourceLookup.GetInt32(5), (char)ResourceLookup.GetInt32(6));
 
-                result = new DocumentInfo
+                return new DocumentInfo
                 {
                     URL = new Uri(URL),
                     Description = URL,
                     IconName = StringLookup.GetString(18255)
                 };
-                return result;
             }
         }
         catch (Exception e)
